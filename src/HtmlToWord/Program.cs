@@ -84,7 +84,7 @@ namespace HtmlToWord
                     content = content.Replace("data-src", "src");
 
                     //本地图片增加完整目录
-                    string dirName = System.IO.Path.GetDirectoryName(args[0]) + "/";
+                    string dirName = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(args[0])) + "/";
 
                     //去掉iframe
                     content = System.Text.RegularExpressions.Regex.Replace(content, @"<iframe(.*?)</iframe>", "");
