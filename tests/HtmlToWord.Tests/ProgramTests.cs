@@ -62,10 +62,10 @@ namespace HtmlToWord.Tests
             string page = Page("<p>Word text</p><img data-src=\"pics/a.png\"><iframe src=\"x.html\"></iframe>");
             Directory.SetCurrentDirectory(dir);
             Assert.Equal(0, Run(Path.GetFileName(page), "out.doc", "2"));
-            string doc = Output("out.doc");
+            string doc = Output("out.doc").Replace("\0", "");
             Assert.StartsWith("\xD0\xCF\x11\xE0", doc);
-            Assert.Contains("Word text", doc.Replace("\0", ""));
-            Assert.Contains(dir + "/pics/a.png", doc.Replace("\0", ""));
+            Assert.Contains("Word text", doc);
+            Assert.Contains(dir + "/pics/a.png", doc);
         }
 
         [Fact]
