@@ -98,7 +98,7 @@ namespace HtmlToWord
 
                     //匹配 src="11111.jpg"
 
-                    Regex regex = new Regex(@"src=""([^""]+)""");
+                    Regex regex = new Regex(@"src=""(?!http)([^""]+)""");
                     MatchCollection matches = regex.Matches(content);
                     if (matches.Count > 0)
                     {
@@ -107,7 +107,7 @@ namespace HtmlToWord
                         {
                             //用本地路径替换
                             dirName = dirName.Replace("\\", "/");
-                            content = System.Text.RegularExpressions.Regex.Replace(content, @"src=""(.*?)""", "src=\"" + dirName + "$1\"");
+                            content = System.Text.RegularExpressions.Regex.Replace(content, @"src=""(?!http)(.*?)""", "src=\"" + dirName + "$1\"");
                         }
                     }
 

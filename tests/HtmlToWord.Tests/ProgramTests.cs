@@ -59,13 +59,14 @@ namespace HtmlToWord.Tests
         [Fact]
         public void LocalFileInMode2IsSavedAsDocWithAbsoluteImagePath()
         {
-            string page = Page("<p>Word text</p><img data-src=\"pics/a.png\"><iframe src=\"x.html\"></iframe>");
+            string page = Page("<p>Word text</p><img src=\"http://localhost:1/r.png\"><img data-src=\"pics/a.png\"><iframe src=\"x.html\"></iframe>");
             Directory.SetCurrentDirectory(dir);
             Assert.Equal(0, Run(Path.GetFileName(page), "out.doc", "2"));
             string doc = Output("out.doc").Replace("\0", "");
             Assert.StartsWith("\xD0\xCF\x11\xE0", doc);
             Assert.Contains("Word text", doc);
             Assert.Contains(dir + "/pics/a.png", doc);
+            Assert.Contains("\"http://localhost:1/r.png", doc);
         }
 
         [Fact]
