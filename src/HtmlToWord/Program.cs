@@ -28,7 +28,6 @@ namespace HtmlToWord
             // 处理ssl证书验证问题
             try
             {
-                Program p = new Program();
                 //1.支持设置证书TLS
                 
                 if (args[0].Substring(0, 5) == "https")
